@@ -148,7 +148,10 @@ namespace CWIoLinkCommunication.Tests
                 IOLinkReadTransactionInfo.MakeReadTransaction("REF", 16, 0),
                 IOLinkWriteTransactionInfo.MakeWriteTransaction("REF", 16, 0, "x"),
                 IOLinkReadProcessDataInfo.MakeReadTransaction("REF", enumIOLinkDirection.input),
-                IOLinkAppearedEventsRequestInfo.MakeTransaction("REF")
+                IOLinkAppearedEventsRequestInfo.MakeTransaction("REF"),
+                IOLinkWriteOutputProcessDataInfo.MakeWriteTransaction("REF", true, new byte[] { 1 }),
+                IOLinkSubscribeRequestInfo.MakeTransaction("REF"),
+                IOLinkUnsubscribeRequestInfo.MakeTransaction("REF")
             };
             foreach (BaseTransactionInfo request in requests)
             {
@@ -156,6 +159,14 @@ namespace CWIoLinkCommunication.Tests
                 Assert.Equal("REF", m_Converter.GetCommRefInTransaction(request.FieldbusFrameRequest));
             }
             Assert.Equal("", m_Converter.GetCommRefInTransaction("not a document"));
+        }
+        //
+        [Fact]
+        public void FormatsUltraFloatsWithTheirHundredths()
+        {
+            Assert.Equal("1.05", CToolFunctions.FloatToUltraString(CToolFunctions.ToUltraFloat("1.05")));
+            Assert.Equal("1.0", CToolFunctions.FloatToUltraFailureAmpString(1.05f));
+            Assert.Equal("2.3", CToolFunctions.FloatToUltraFailureAmpString(2.3f));
         }
         //
         private class ReadsCallback : ITransactionCallback

@@ -143,9 +143,9 @@ namespace CWIoLinkCommunication
             try
             {
                 db = (int)data;
-                kb = (int)((data - db) * 100);
+                kb = (int)(((decimal)data - db) * 100);
 
-                res = kb.ToString().Trim();
+                res = kb.ToString("00").Trim();
                 if(res.Length > 1)
                 {
                     res = res.Substring(0, 2);
@@ -176,9 +176,9 @@ namespace CWIoLinkCommunication
             try
             {
                 db = (int)data;
-                kb = (int)((data - db) * 100);
+                kb = (int)(((decimal)data - db) * 100);
 
-                res = kb.ToString().Trim();
+                res = kb.ToString("00").Trim();
                 res = res.Substring(0, 1);
                 res = "." + res;
 

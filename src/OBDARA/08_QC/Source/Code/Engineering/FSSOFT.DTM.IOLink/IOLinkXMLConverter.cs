@@ -233,7 +233,7 @@ namespace CWIoLinkCommunication
                         node = xmlSeekerObject.SelectSingleNode("//x:FDT/x:AppearedEventsRequest/@communicationReference");
                         if (node == null)
                         {
-                            node = xmlSeekerObject.SelectSingleNode("//x:FDT/x:AppearedEventsRequest/@communicationReference");
+                            node = xmlSeekerObject.SelectSingleNode("//x:FDT/x:WriteOutputProcessDataRequest/@communicationReference | //x:FDT/x:SubscribeRequest/@communicationReference | //x:FDT/x:UnsubscribeRequest/@communicationReference");
                         }
                     }
                 }
