@@ -22,7 +22,7 @@ namespace CWIoLinkCommunication
 
         public override string ProtocolId()
         {
-            return "2C4CD8B8-D509-4ECB-94A7-019F12569C8B";
+            return IOLinkConsts.CPROTID_IOLINK;
         }
 
         public override string ConnectRequest()
