@@ -32,9 +32,7 @@ namespace CWIoLinkCommunication
         /// <returns></returns>
         public static IOLinkAppearedEventsRequestInfo MakeTransaction(string commref)
         {
-            IOLinkAppearedEventsRequestInfo theinstance;
-            theinstance = new IOLinkAppearedEventsRequestInfo(commref);
-            return theinstance;
+            return new IOLinkAppearedEventsRequestInfo(commref);
         }
         //
         private IOLinkAppearedEventsRequestInfo(string commref)

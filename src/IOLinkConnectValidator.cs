@@ -124,8 +124,7 @@ namespace CWIoLinkCommunication
                 //
                 if (errortxt != "")
                 {
-                    string strError = "";
-                    strError = CToolFunctions.GetLabel(m_Dtm.Resource
+                    string strError = CToolFunctions.GetLabel(m_Dtm.Resource
                         , "GLOBAL"
                         , IOLinkConsts.CMSG_DEVICENOTCOMPATIBLE
                         , ""

@@ -22,8 +22,7 @@ namespace CWIoLinkCommunication
         /// <returns></returns>
         public static IOLinkReadProcessDataInfo MakeReadTransaction(string commref, enumIOLinkDirection direction)
         {
-            IOLinkReadProcessDataInfo theinstance = new IOLinkReadProcessDataInfo(commref, direction);
-            return theinstance;
+            return new IOLinkReadProcessDataInfo(commref, direction);
         }
         //
         private IOLinkReadProcessDataInfo(string commref, enumIOLinkDirection direction)

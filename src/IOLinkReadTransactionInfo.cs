@@ -26,13 +26,11 @@ namespace CWIoLinkCommunication
         /// <returns></returns>
         public static IOLinkReadTransactionInfo MakeReadTransaction(string commref, ushort readindex, byte readsubindex)
         {
-            IOLinkReadTransactionInfo theinstance = new IOLinkReadTransactionInfo(commref, readindex, readsubindex, true);
-            return theinstance;
+            return new IOLinkReadTransactionInfo(commref, readindex, readsubindex, true);
         }
         public static IOLinkReadTransactionInfo MakeReadTransaction(string commref, ushort readindex, byte readsubindex, bool uploadflag)
         {
-            IOLinkReadTransactionInfo theinstance = new IOLinkReadTransactionInfo(commref, readindex, readsubindex, uploadflag);
-            return theinstance;
+            return new IOLinkReadTransactionInfo(commref, readindex, readsubindex, uploadflag);
         }
         bool m_UploadFlag = true;
         private IOLinkReadTransactionInfo(string commref, ushort readindex, byte readsubindex, bool uploadflag) 

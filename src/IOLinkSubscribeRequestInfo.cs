@@ -16,9 +16,7 @@ namespace CWIoLinkCommunication
         /// <returns></returns>
         public static IOLinkSubscribeRequestInfo MakeTransaction(string commref)
         {
-            IOLinkSubscribeRequestInfo theinstance;
-            theinstance = new IOLinkSubscribeRequestInfo(commref);
-            return theinstance;
+            return new IOLinkSubscribeRequestInfo(commref);
         }
         //
         private IOLinkSubscribeRequestInfo(string commref)

@@ -16,9 +16,7 @@ namespace CWIoLinkCommunication
         /// <returns></returns>
         public static IOLinkUnsubscribeRequestInfo MakeTransaction(string commref)
         {
-            IOLinkUnsubscribeRequestInfo theinstance;
-            theinstance = new IOLinkUnsubscribeRequestInfo(commref);
-            return theinstance;
+            return new IOLinkUnsubscribeRequestInfo(commref);
         }
         //
         private IOLinkUnsubscribeRequestInfo(string commref)

@@ -22,8 +22,7 @@ namespace CWIoLinkCommunication
         /// <returns></returns>
         public static IOLinkWriteOutputProcessDataInfo MakeWriteTransaction(string commref, bool pvalid, byte[] datarequest)
         {
-            IOLinkWriteOutputProcessDataInfo theinstance = new IOLinkWriteOutputProcessDataInfo(commref, pvalid, datarequest);
-            return theinstance;
+            return new IOLinkWriteOutputProcessDataInfo(commref, pvalid, datarequest);
         }
         //
         private IOLinkWriteOutputProcessDataInfo(string commref, bool pvalid, byte[] datarequest)

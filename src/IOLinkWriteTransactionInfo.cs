@@ -30,8 +30,7 @@ namespace CWIoLinkCommunication
         /// <returns></returns>
         public static IOLinkWriteTransactionInfo MakeWriteTransaction(string commref, ushort readindex, byte readsubindex, byte[] datarequest, byte? requestsubindex = null)
         {
-            IOLinkWriteTransactionInfo theinstance = new IOLinkWriteTransactionInfo(commref, readindex, readsubindex, datarequest, requestsubindex);
-            return theinstance;
+            return new IOLinkWriteTransactionInfo(commref, readindex, readsubindex, datarequest, requestsubindex);
         }
         //
         /// <summary>
@@ -44,10 +43,8 @@ namespace CWIoLinkCommunication
         /// <returns></returns>
         public static IOLinkWriteTransactionInfo MakeWriteTransaction(string commref, ushort readindex, byte readsubindex, string datarequest)
         {
-            IOLinkWriteTransactionInfo theinstance = null;
             UTF8Encoding enc = new UTF8Encoding();
-            theinstance = new IOLinkWriteTransactionInfo(commref, readindex, readsubindex, enc.GetBytes(datarequest), null);
-            return theinstance;
+            return new IOLinkWriteTransactionInfo(commref, readindex, readsubindex, enc.GetBytes(datarequest), null);
         }
         //
         private IOLinkWriteTransactionInfo(string commref, ushort writeindex, byte writesubindex, byte[] writerequest, byte? requestsubindex = null)

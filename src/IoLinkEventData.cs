@@ -1,5 +1,4 @@
 using System;
-using CWIoLinkCommunication;
 using System.Xml;
 using System.Text;
 namespace CWIoLinkCommunication
@@ -53,10 +52,9 @@ namespace CWIoLinkCommunication
         /// <param name="serializeddata"></param>
         public IoLinkEventData(string serializeddata)
         {
-            string serdata = serializeddata;
-            TimeStamp = DateTime.Now; ;
+            TimeStamp = DateTime.Now;
             int count = 0;
-            foreach (string serstring in serdata.Split(';'))
+            foreach (string serstring in serializeddata.Split(';'))
             {
                 try
                 {
