@@ -24,27 +24,27 @@ namespace CWIoLinkCommunication
         /// Writes data on a specified index.
         /// </summary>
         /// <param name="commref"></param>
-        /// <param name="readindex">"index"</param>
-        /// <param name="readsubindex">"subindex"</param>
+        /// <param name="writeindex">"index"</param>
+        /// <param name="writesubindex">"subindex"</param>
         /// <param name="datarequest"></param>
         /// <returns></returns>
-        public static IOLinkWriteTransactionInfo MakeWriteTransaction(string commref, ushort readindex, byte readsubindex, byte[] datarequest, byte? requestsubindex = null)
+        public static IOLinkWriteTransactionInfo MakeWriteTransaction(string commref, ushort writeindex, byte writesubindex, byte[] datarequest, byte? requestsubindex = null)
         {
-            return new IOLinkWriteTransactionInfo(commref, readindex, readsubindex, datarequest, requestsubindex);
+            return new IOLinkWriteTransactionInfo(commref, writeindex, writesubindex, datarequest, requestsubindex);
         }
         //
         /// <summary>
         /// Writes data on a specified index.
         /// </summary>
         /// <param name="commref"></param>
-        /// <param name="readindex">"index"</param>
-        /// <param name="readsubindex">"subindex"</param>
+        /// <param name="writeindex">"index"</param>
+        /// <param name="writesubindex">"subindex"</param>
         /// <param name="datarequest"></param>
         /// <returns></returns>
-        public static IOLinkWriteTransactionInfo MakeWriteTransaction(string commref, ushort readindex, byte readsubindex, string datarequest)
+        public static IOLinkWriteTransactionInfo MakeWriteTransaction(string commref, ushort writeindex, byte writesubindex, string datarequest)
         {
             UTF8Encoding enc = new UTF8Encoding();
-            return new IOLinkWriteTransactionInfo(commref, readindex, readsubindex, enc.GetBytes(datarequest), null);
+            return new IOLinkWriteTransactionInfo(commref, writeindex, writesubindex, enc.GetBytes(datarequest), null);
         }
         //
         private IOLinkWriteTransactionInfo(string commref, ushort writeindex, byte writesubindex, byte[] writerequest, byte? requestsubindex = null)
